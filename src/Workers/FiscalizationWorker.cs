@@ -1,7 +1,6 @@
 using Awesome.Worker.Base;
 using Clients.AtolConnector.Clients;
 using Clients.AtolConnector.Models;
-using Clients.Kiosk;
 using Plugin.SailPlay.App.Extensions;
 using Plugin.SailPlay.App.Extensions.Order;
 using Plugin.SailPlay.App.Extensions.Order.SailPlay;
