@@ -34,9 +34,8 @@ namespace Plugin.SailPlay.App.Validators
 
         private bool BeAValidGuid(string link)
         {
-            // The GUID pattern is matched against the lower-cased link and accepts any lowercase
-            // letters, not only hex digits.
-            var regex = "([a-z0-9]{8}-([a-z0-9]{4}-){3}[a-z0-9]{12})";
+            // The GUID pattern is matched against the lower-cased link and accepts hex digits only.
+            var regex = "([a-f0-9]{8}-([a-f0-9]{4}-){3}[a-f0-9]{12})";
             return Regex.IsMatch(link.ToLower(), regex);
         }
     }

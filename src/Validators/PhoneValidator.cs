@@ -1,15 +1,22 @@
 using FluentValidation;
+using PhoneNumbers;
 using Serilog;
 using System;
 
 namespace Plugin.SailPlay.App.Validators
 {
     /// <summary>
-    /// Declares no rules, so any input passes; the phone check therefore accepts any number whose
-    /// length is already valid.
+    /// Passes only digits that form a real country calling code, as libphonenumber knows them.
     /// </summary>
     public class PhoneCountryCodeValidator : AbstractValidator<string>
     {
+        public PhoneCountryCodeValidator()
+        {
+            RuleFor(item => item)
+                .Must(code => !code.StartsWith("0") && int.TryParse(code, out var number)
+                    && PhoneNumberUtil.GetInstance().GetRegionCodeForCountryCode(number) != "ZZ");
+        }
+
         public new FluentValidation.Results.ValidationResult Validate(string context)
         {
             context = context ?? string.Empty;
