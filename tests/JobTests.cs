@@ -15,6 +15,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -63,14 +64,27 @@ namespace Plugin.SailPlay.App.Tests
         private BackOfficeServer StartBackOffice() => new(Path.Combine(AppContext.BaseDirectory, "BackOffice"), _freeUrl);
 
         [Fact]
-        public void PluginStartsWorkersAndLogsToItsFolder()
+        public void PluginStartsTheWorkersAndLogsToItsFolder()
         {
-            var plugin = new SailPlayPlugin();
-            var marker = Guid.NewGuid().ToString();
-            Log.Information(marker);
-            plugin.Dispose();
+            var logs = Path.Combine(AppContext.BaseDirectory, "Logs");
+            if (Directory.Exists(logs))
+            {
+                Directory.Delete(logs, true);
+            }
+            WriteSettings(_freeUrl);
+            var order = _operations.Orders[0];
 
-            Assert.Contains(Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "Logs")), x => File.ReadAllText(x).Contains(marker));
+            using (StartBackOffice())
+            using (new SailPlayPlugin())
+            {
+                for (var i = 0; i < 60 && _operations.GetOrderExternalData(order, "Fiscalized?") is null; i++)
+                {
+                    Thread.Sleep(500);
+                }
+            }
+
+            Assert.Equal("true", _operations.GetOrderExternalData(order, "Fiscalized?"));
+            Assert.Contains(Directory.GetFiles(logs), x => File.ReadAllText(x).Contains($"101:{order.Id}"));
         }
 
         [Theory]
