@@ -181,7 +181,7 @@ namespace Plugin.SailPlay.App.Workers
                     {
                         // Tax contained in a gross amount: 120.00 at 20% gives 120 * 20 / 120 =
                         // 20.00. Groups with no rate get no VatSum.
-                        x.VatSum = Math.Round(x.Amount * (decimal)x.VatPercent.Value / (x.VatPercent.Value + 100), 2, MidpointRounding.AwayFromZero);
+                        x.VatSum = Math.Round(x.Amount * x.VatPercent.Value / (x.VatPercent.Value + 100), 2, MidpointRounding.AwayFromZero);
                     }
                 }
             );

@@ -53,9 +53,7 @@ namespace Plugin.SailPlay.App.Workers
             var hosts = new[] { "www.google.com", "www.sailplay.com" };
 
             // One reachable host is enough to count the internet as available.
-            var result = hosts.Select(IsHostAvailable).Any(item => item == true);
-
-            return result;
+            return hosts.Select(IsHostAvailable).Any(item => item);
         }
 
         /// <summary>
